@@ -1,5 +1,5 @@
 // Does the ASP page's part: example SERVER-IP PORT MESSAGE
-var sock = new mysocket.aspsock();
+mysocket.aspsock sock = new mysocket.aspsock();
 sock.Class_Initial();
 sock.createtcpsocket();
 sock.connectsocket(args[0], int.Parse(args[1]));
