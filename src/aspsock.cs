@@ -111,7 +111,7 @@ namespace mysocket
                 _receivemessage = _receivemessage + System.Text.Encoding.ASCII.GetString(arrServerRecMsg, 0, recbytes);
 
                 //if recbytes = 1024, there may still be data, so keep receiving (the receive buffer is 1024)
-            } while (recbytes == 1024);
+            } while (recbytes == arrServerRecMsg.Length);
 
             //success receive
             return true;
