@@ -61,10 +61,10 @@ namespace mysocket
             IPAddress ipAddress = IPAddress.Parse(midkeyServer);
 
             //Server end point
-            IPEndPoint ipEndpiont = new IPEndPoint(ipAddress, midkeyPort);
+            IPEndPoint ipEndPoint = new IPEndPoint(ipAddress, midkeyPort);
 
             //connect the socket to the server
-            socket.Connect(ipEndpiont);
+            socket.Connect(ipEndPoint);
             // Returns true or throws; IPAddress.Parse rejects host names and Connect throws
             // SocketException on failure.
             return true;
