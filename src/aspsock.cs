@@ -99,9 +99,9 @@ namespace mysocket
             byte[] arrServerRecMsg = new byte[1024];
 
             int recbytes = 0;
-            // Loops only while a read fills all 1024 bytes; a shorter read ends it. If the reply
-            // is an exact multiple of 1024, the next Receive blocks until the server sends more or
-            // closes.
+            // Keeps reading while more of the reply arrives within 100 ms of the last read, so a
+            // reply split across segments arrives whole and an exact multiple of 1024 does not
+            // block; the reply ends there, or when the server closes.
             do
             {
                 //read at most the buffer length into the buffer
@@ -110,8 +110,8 @@ namespace mysocket
                 //append the received buffer to the end of receivemessage
                 _receivemessage = _receivemessage + System.Text.Encoding.ASCII.GetString(arrServerRecMsg, 0, recbytes);
 
-                //if recbytes = 1024, there may still be data, so keep receiving (the receive buffer is 1024)
-            } while (recbytes == arrServerRecMsg.Length);
+                //if more data arrives, keep receiving (the receive buffer is 1024)
+            } while (recbytes > 0 && socket.Poll(100000, SelectMode.SelectRead));
 
             //success receive
             return true;

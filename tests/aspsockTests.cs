@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using mysocket;
 using Xunit;
@@ -10,10 +12,10 @@ using Xunit;
 public class aspsockTests
 {
     /// <summary>
-    /// Connects a new aspsock, as a page does, to a one-shot server on 127.0.0.1 that reads once and
-    /// answers reply(what it read), then closes.
+    /// Connects a new aspsock, as a page does, to a one-shot server on 127.0.0.1 that reads once,
+    /// answers with the pieces of reply(what it read) 20 ms apart, then waits for the page to close.
     /// </summary>
-    static aspsock connect(Func<string, string> reply, out Task served)
+    static aspsock connect(Func<string, IEnumerable<string>> reply, out Task served)
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -23,7 +25,12 @@ public class aspsockTests
             {
                 byte[] buffer = new byte[4096];
                 int n = client.Receive(buffer);
-                client.Send(Encoding.ASCII.GetBytes(reply(Encoding.ASCII.GetString(buffer, 0, n))));
+                foreach (string piece in reply(Encoding.ASCII.GetString(buffer, 0, n)))
+                {
+                    client.Send(Encoding.ASCII.GetBytes(piece));
+                    Thread.Sleep(20);
+                }
+                client.Receive(buffer);
             }
             listener.Stop();
         });
@@ -37,7 +44,7 @@ public class aspsockTests
     [Fact]
     public async Task RoundTripSendsAsciiAndReceivesTheReply()
     {
-        aspsock sock = connect(text => text.ToUpperInvariant(), out Task served);
+        aspsock sock = connect(text => new[] { text.ToUpperInvariant() }, out Task served);
         Assert.True(sock.send("héllo"));
         Assert.True(sock.receive());
         Assert.Equal("H?LLO", sock.receivemessage);
@@ -45,13 +52,16 @@ public class aspsockTests
         await served;
     }
 
-    [Fact]
-    public async Task ReplyLongerThanOneBufferArrivesWhole()
+    [Theory]
+    [InlineData(375, 1)] // longer than one buffer
+    [InlineData(256, 1)] // an exact multiple of the buffer
+    [InlineData(125, 2)] // sent in two pieces
+    public async Task ReplyArrivesWhole(int repeats, int pieces)
     {
-        aspsock sock = connect(text => string.Concat(Enumerable.Repeat(text, 300)), out Task served);
-        sock.send("abcde");
-        sock.receive();
-        Assert.Equal(string.Concat(Enumerable.Repeat("abcde", 300)), sock.receivemessage);
+        aspsock sock = connect(text => Enumerable.Repeat(string.Concat(Enumerable.Repeat(text, repeats)), pieces), out Task served);
+        sock.send("abcd");
+        Assert.True(Task.Run(() => sock.receive()).Wait(5000));
+        Assert.Equal(string.Concat(Enumerable.Repeat("abcd", repeats * pieces)), sock.receivemessage);
         sock.class_teminial();
         await served;
     }
